@@ -1,5 +1,4 @@
 using System;
-using Galrovio.Revit.CommandSDK;
 
 namespace Galrovio.CAD.MEPCurveLayout.Enums
 {
