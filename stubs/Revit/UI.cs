@@ -6,7 +6,6 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Media;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.UI.Selection;
 
 namespace Autodesk.Revit.Attributes
 {
