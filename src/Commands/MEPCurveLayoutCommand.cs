@@ -43,13 +43,12 @@ using Braletor.Galrovio.Tools.IoC.Extensions;
 
 #region Galrovio.CAD.MEPCurveLayout
 
+using Galrovio.CAD.MEPCurveLayout.Enums;
 using Galrovio.CAD.MEPCurveLayout.Options;
 using Galrovio.CAD.MEPCurveLayout.Others;
 using Galrovio.CAD.MEPCurveLayout.Views;
 
 #endregion Galrovio.CAD.MEPCurveLayout
-
-using CurveFailureProcessingResult = Autodesk.Revit.DB.FailureProcessingResult;
 
 #endregion using
 
@@ -147,11 +146,11 @@ namespace Galrovio.CAD.MEPCurveLayout.Commands
                     });
                 return false;
             }
-            if (Options.LayoutType == MEPCurveLayout.Enums.MEPCurveLayoutType.HorizontalDistribution)
+            if (Options.LayoutType == MEPCurveLayoutType.HorizontalDistribution)
             {
                 return DistributeHorizontally();
             }
-            else if (Options.LayoutType == MEPCurveLayout.Enums.MEPCurveLayoutType.VerticalAlignment)
+            else if (Options.LayoutType == MEPCurveLayoutType.VerticalAlignment)
             {
                 return AlignVertically();
             }
@@ -348,7 +347,7 @@ namespace Galrovio.CAD.MEPCurveLayout.Commands
             }
             if (TargetMEPCurveIds != null)
                 TargetMEPCurveIds.Select(targetMEPCurveId => ActiveDocument?.GetElement(targetMEPCurveId) as MEPCurve)
-                .Where(targetMEPCurveId => targetMEPCurveId != null).Select(
+                .Where(targetMEPCurve => targetMEPCurve != null).Select(
                         targetMEPCurve =>
                             new MEPCurveDistributionData(referenceMEPCurve, targetMEPCurve,
                                 Options?.HorizontalDistributionOptions))
@@ -405,7 +404,7 @@ namespace Galrovio.CAD.MEPCurveLayout.Commands
                                         handled = true;
                                     }
                                 }
-                                return handled ? CurveFailureProcessingResult.ProceedWithCommit : CurveFailureProcessingResult.Continue;
+                                return handled ? FailureProcessingResult.ProceedWithCommit : FailureProcessingResult.Continue;
                             })));
                     }
                     catch (Exception e)
@@ -487,14 +486,14 @@ namespace Galrovio.CAD.MEPCurveLayout.Commands
         private void SelectTargets()
         {
             CommandConfig?.ReportAbortState(true);
-            var selectionPatternWord = Options.SelectionPattern == MEPCurveLayout.Enums.SelectionPattern.ByRect
+            var selectionPatternWord = Options.SelectionPattern == SelectionPattern.ByRect
                 ? "框选"
-                : Options.SelectionPattern == MEPCurveLayout.Enums.SelectionPattern.ByPoint
+                : Options.SelectionPattern == SelectionPattern.ByPoint
                     ? "点选"
                     : throw new Exception("选择方式未知");
-            var layoutTypeWord = Options.LayoutType == MEPCurveLayout.Enums.MEPCurveLayoutType.HorizontalDistribution
+            var layoutTypeWord = Options.LayoutType == MEPCurveLayoutType.HorizontalDistribution
                 ? "需要分布的管线"
-                : Options.LayoutType == MEPCurveLayout.Enums.MEPCurveLayoutType.VerticalAlignment
+                : Options.LayoutType == MEPCurveLayoutType.VerticalAlignment
                     ? "需要对齐的管线"
                     : throw new Exception("分布方式未知");
             CommandConfig?.Prompt(new[] { "操作：请", selectionPatternWord, layoutTypeWord }, new[] { 1 });
@@ -515,7 +514,7 @@ namespace Galrovio.CAD.MEPCurveLayout.Commands
                 }
                 return null;
             };
-            if (Options?.SelectionPattern == MEPCurveLayout.Enums.SelectionPattern.ByPoint)
+            if (Options?.SelectionPattern == SelectionPattern.ByPoint)
             {
                 var selectedElements = TargetMEPCurveIds?.Select(id => ActiveDocument?.GetElement(id))
                     .Where(element => element != null).ToList();
@@ -523,10 +522,9 @@ namespace Galrovio.CAD.MEPCurveLayout.Commands
                 {
                     selectedElements.Add(ActiveDocument.GetElement(ReferenceMEPCurveId));
                 }
-                var pickElementId = RevitSelectionUtils
+                var targetMEPCurveId = RevitSelectionUtils
                     .PickElementByClick(ActiveUIDocument, elementSelectionFilter, "请点选目标管线", selectedElements,
                         overrideModifier)?.Id;
-                var targetMEPCurveId = pickElementId;
                 if (targetMEPCurveId != null && targetMEPCurveId != ElementId.InvalidElementId &&
                     targetMEPCurveId != ReferenceMEPCurveId)
                 {
@@ -540,7 +538,7 @@ namespace Galrovio.CAD.MEPCurveLayout.Commands
                     }
                 }
             }
-            else if (Options?.SelectionPattern == MEPCurveLayout.Enums.SelectionPattern.ByRect)
+            else if (Options?.SelectionPattern == SelectionPattern.ByRect)
             {
                 var selectedElements = TargetMEPCurveIds?.Select(id => ActiveDocument?.GetElement(id))
                     .Where(element => element != null).ToList();
