@@ -53,14 +53,14 @@ namespace Galrovio.CAD.MEPCurveLayout.Others
             {
                 if (_referencePlane == null)
                 {
-                    var ptd = ReferenceLine?.Direction;
-                    if (ptd != null)
+                    var referenceDirection = ReferenceLine?.Direction;
+                    if (referenceDirection != null)
                     {
-                        var axis = ptd.CrossProduct(XYZ.BasisZ);
+                        var axis = referenceDirection.CrossProduct(XYZ.BasisZ);
                         if (axis != null && !axis.IsAlmostEqualTo(XYZ.Zero))
                         {
                             var normal = Transform.CreateRotation(axis, Math.PI / 2)
-                                ?.OfVector(ptd)
+                                ?.OfVector(referenceDirection)
                                 ?.Normalize();
 
                             if (normal != null && !normal.IsAlmostEqualTo(XYZ.Zero))
@@ -105,8 +105,8 @@ namespace Galrovio.CAD.MEPCurveLayout.Others
             if (normal == null)
                 return false;
 
-            var d = TargetLine.Direction;
-            if (d == null || !d.IsPerpendicularWith(normal))
+            var targetDirection = TargetLine.Direction;
+            if (targetDirection == null || !targetDirection.IsPerpendicularWith(normal))
                 return false;
 
             if (Translation == null)
@@ -120,11 +120,10 @@ namespace Galrovio.CAD.MEPCurveLayout.Others
             if (ReferenceCurve == null || TargetCurve == null)
                 return null;
 
-            var normalized = ReferencePlane?.Normal?.Normalize();
-            if (normalized == null)
+            var z = ReferencePlane?.Normal?.Normalize();
+            if (z == null)
                 return null;
 
-            var z = normalized;
             if (z.Z < 0) z = z.Negate();
 
             if (!(ReferenceLine?.GetEndPoint(0)?.Add(ReferenceLine?.GetEndPoint(1))?.Divide(2) is XYZ referenceMiddle))
@@ -137,8 +136,8 @@ namespace Galrovio.CAD.MEPCurveLayout.Others
 
             if (plane.Project(targetMiddle) is XYZ projectedTargetMiddle)
             {
-                var s = targetMiddle;
-                var e = projectedTargetMiddle;
+                var targetPoint = targetMiddle;
+                var referencePoint = projectedTargetMiddle;
 
                 var refHalfHeight = ReferenceCurve.GetHeight()/2 + ReferenceCurve.GetInsulationThickness();
                 var targetHalfHeight = TargetCurve.GetHeight()/2 + TargetCurve.GetInsulationThickness();
@@ -149,20 +148,20 @@ namespace Galrovio.CAD.MEPCurveLayout.Others
                         break;
 
                     case MEPCurveVerticalAlignmentType.Top:
-                        s = s.Add(z.Multiply(targetHalfHeight));
-                        e = e.Add(z.Multiply(refHalfHeight));
+                        targetPoint = targetPoint.Add(z.Multiply(targetHalfHeight));
+                        referencePoint = referencePoint.Add(z.Multiply(refHalfHeight));
                         break;
 
                     case MEPCurveVerticalAlignmentType.Bottom:
-                        s = s.Subtract(z.Multiply(targetHalfHeight));
-                        e = e.Subtract(z.Multiply(refHalfHeight));
+                        targetPoint = targetPoint.Subtract(z.Multiply(targetHalfHeight));
+                        referencePoint = referencePoint.Subtract(z.Multiply(refHalfHeight));
                         break;
 
                     default:
                         return null;
                 }
 
-                return e.Subtract(s);
+                return referencePoint.Subtract(targetPoint);
             }
 
             return null;

@@ -128,15 +128,15 @@ namespace Galrovio.CAD.MEPCurveLayout.Others
             {
                 if (_rotateAxis == null && ProjectedReferenceLine != null && ProjectedTargetLine != null && !ProjectedTargetLine.IsParalleledWith(ProjectedReferenceLine))
                 {
-                    var refer = ProjectedReferenceLine.Direction;
-                    if (refer != null)
+                    var referenceDirection = ProjectedReferenceLine.Direction;
+                    if (referenceDirection != null)
                     {
-                        var target = ProjectedTargetLine.Direction;
-                        if (target != null)
+                        var targetDirection = ProjectedTargetLine.Direction;
+                        if (targetDirection != null)
                         {
-                            var angle = target.AngleTo(refer);
+                            var angle = targetDirection.AngleTo(referenceDirection);
 
-                            var normal = target.CrossProduct(refer)?.Normalize();
+                            var normal = targetDirection.CrossProduct(referenceDirection)?.Normalize();
                             if (normal != null && !normal.IsAlmostEqualTo(XYZ.Zero))
                             {
                                 if (angle > Math.PI / 2)
@@ -160,13 +160,13 @@ namespace Galrovio.CAD.MEPCurveLayout.Others
                 if (!_rotationAngle.HasValue)
                     if (ProjectedReferenceLine != null && ProjectedTargetLine != null && !ProjectedTargetLine.IsParalleledWith(ProjectedReferenceLine))
                     {
-                        var refer = ProjectedReferenceLine.Direction;
-                        if (refer != null)
+                        var referenceDirection = ProjectedReferenceLine.Direction;
+                        if (referenceDirection != null)
                         {
-                            var target = ProjectedTargetLine.Direction;
-                            if (target != null)
+                            var targetDirection = ProjectedTargetLine.Direction;
+                            if (targetDirection != null)
                             {
-                                _rotationAngle = target.AngleTo(refer);
+                                _rotationAngle = targetDirection.AngleTo(referenceDirection);
                                 if (_rotationAngle > Math.PI / 2)
                                     _rotationAngle = Math.PI - _rotationAngle;
                             }
