@@ -57,9 +57,8 @@ namespace Galrovio.CAD.MEPCurveLayout
             button.Image = NormalImage;
             button.ToolTip = TooltipContent;
             var ribbonItem = button.InvokeNonPublicMethod<RibbonItem>("getRibbonItem");
-            var clickRecordServiceSource = Container?.GetService<IModulesClickRecordService>();
-            if (clickRecordServiceSource is var clickRecordService
-             && clickRecordService is not null)
+            var clickRecordService = Container?.GetService<IModulesClickRecordService>();
+            if (clickRecordService is not null)
             {
                 clickRecordService.RefreshModulesClickRecordDictionaryFinished += (_, _) =>
                 {
@@ -68,12 +67,12 @@ namespace Galrovio.CAD.MEPCurveLayout
                         return;
                     }
 
-                    if (clickRecordService.ModuleClickRecordDictionary[ModuleId] is {HasNewFunction: true} clickCount)
+                    if (clickRecordService.ModuleClickRecordDictionary[ModuleId] is {HasNewFunction: true} clickRecord)
                     {
                         // 点击数小于 3 次的前提下
                         Container?.GetService<IDispatcherService>()?.DispatcherInvoke(() =>
                         {
-                            if (clickCount.ClickCount < 3)
+                            if (clickRecord.ClickCount < 3)
                             {
                                 button.LargeImage = NewLargeImage;
                                 button.Image = NewImage;
